@@ -66,7 +66,7 @@ public sealed class CubeView
     {
         // Move encodes face*3 + power. For example, 7 is face 2 with power 1, a half turn.
         int fi = move / 3, power = move % 3;
-        var fn = Geo.FaceNormal[fi];
+        (int x, int y, int z) fn = Geo.FaceNormal[fi];
         var layerGroup = Build(colorOf, fn, out var fixedGroup);
         var rot = new AxisAngleRotation3D(new Vector3D(fn.x, fn.y, fn.z), 0);
         var rt = new RotateTransform3D(rot);
@@ -97,7 +97,7 @@ public sealed class CubeView
         // Stickers that share a position form one cubie.
         foreach (var cursor in Enumerable.Range(0, 54).GroupBy(i => Geo.Pos[i]))
         {
-            var p = cursor.Key;
+            (int x, int y, int z) p = cursor.Key;
             var g = new Model3DGroup();
             var center = new Point3D(p.x, p.y, p.z);
             var body3 = new MeshGeometry3D();
