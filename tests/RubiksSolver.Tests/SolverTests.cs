@@ -13,6 +13,9 @@ public class SolverTests
 
     internal static string ColorName(int c) => Names[c];
 
+    /// <summary>A cube's stickers in palette colours, as Scramble_Click paints them.</summary>
+    internal static int[] ColorsOf(Cube cube) => cube.F.Select(f => DefaultCenters[f]).ToArray();
+
     [Fact]
     public void ScrambledColorsValidateAndSolveInStageOrder()
     {
@@ -23,7 +26,7 @@ public class SolverTests
             var scrambled = new Cube();
             int last = -1;
             for (int i = 0; i < 25; i++) { int m; do m = rng.Next(18); while (m / 3 == last); last = m / 3; scrambled.Move(m); }
-            var colors = scrambled.F.Select(f => DefaultCenters[f]).ToArray();
+            var colors = ColorsOf(scrambled);
 
             Assert.Null(Validator.TryBuild(colors, ColorName, out var cube));
             Assert.Equal(scrambled.F, cube.F);

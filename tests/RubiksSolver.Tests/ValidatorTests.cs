@@ -11,7 +11,7 @@ public class ValidatorTests
     // [7,19] (U-F), [1,46] (U-B), [3,37] (U-L), [23,12] (F-R); 28 is a D edge sticker.
     static int[] Solved(Action<int[]> change)
     {
-        var c = Enumerable.Range(0, 54).Select(i => SolverTests.DefaultCenters[i / 9]).ToArray();
+        var c = SolverTests.ColorsOf(new Cube());
         change(c);
         return c;
     }
