@@ -60,6 +60,10 @@ public partial class MainWindow : Window
     /// </summary>
     int _pos;
     bool _playing;
+    /// <summary>
+    /// The pending one-shot gap timer of playback, if any.
+    /// </summary>
+    DispatcherTimer? _gap;
     readonly List<Border> _chips = [];
     readonly List<TextBlock> _swatchCounts = [];
     readonly CubeView _view;
@@ -362,6 +366,9 @@ public partial class MainWindow : Window
     // --- Visualize tab ---
     void StepForward()
     {
+        // A gap timer left from an earlier playback (paused and resumed during the gap) is dropped,
+        // so it can't fire into this move's animation.
+        _gap?.Stop();
         // Requests during an animation are ignored so moves never overlap and _pos stays in step
         // with the view. Any refusal also ends playback.
         if (!_solving || _view.IsAnimating || _pos >= _solution.Count) { _playing = false; RefreshControls(); return; }
@@ -377,7 +384,7 @@ public partial class MainWindow : Window
             {
                 if (_pos >= _solution.Count) { _playing = false; RefreshControls(); return; }
                 // The gap between moves scales with speed. At slider 50: 500 × 0.35 + 60 = 235 ms.
-                var t = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(MoveMs * 0.35 + 60) };
+                var t = _gap = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(MoveMs * 0.35 + 60) };
                 // The timer is one-shot. Playback is rechecked so a pause pressed during the gap
                 // takes effect.
                 t.Tick += (_, _) => { t.Stop(); if (_playing) StepForward(); };
