@@ -63,9 +63,9 @@ public sealed class Cube
     /// <summary>True if every given facelet shows its own face's colour.</summary>
     public bool IsSolvedAt(int[] facelets)
     {
-        foreach (int z in facelets)
+        foreach (int i in facelets)
         {
-            if (F[z] != z / 9)
+            if (F[i] != i / 9)
             {
                 return false;
             }

@@ -130,8 +130,8 @@ public static class Geo
             {
                 // Every corner lies at y = ±1, so it has exactly one U/D sticker.
                 int d = group.First(i => Nrm[i].Y != 0);
-                var inner = group.Where(i => i != d).ToList();
-                int x = inner[0], y = inner[1];
+                var others = group.Where(i => i != d).ToList();
+                int x = others[0], y = others[1];
                 // The triple product of three face normals is ±1, and swapping makes (d, x, y)
                 // right-handed.
                 if (Dot(Cross(Nrm[d], Nrm[x]), Nrm[y]) < 0)
@@ -147,16 +147,16 @@ public static class Geo
             {
                 // Middle-layer edges lie at y = 0 and have no U/D sticker, but always have an F or
                 // B sticker.
-                int una = group.Where(i => Nrm[i].Y != 0).DefaultIfEmpty(-1).First();
-                if (una < 0)
+                int first = group.Where(i => Nrm[i].Y != 0).DefaultIfEmpty(-1).First();
+                if (first < 0)
                 {
-                    una = group.First(i => Nrm[i].Z != 0);
+                    first = group.First(i => Nrm[i].Z != 0);
                 }
 
-                int una2 = group.First(i => i != una);
-                es.Add(new[] { una, una2 });
-                EdgePartner[una] = una2;
-                EdgePartner[una2] = una;
+                int second = group.First(i => i != first);
+                es.Add(new[] { first, second });
+                EdgePartner[first] = second;
+                EdgePartner[second] = first;
             }
         }
 

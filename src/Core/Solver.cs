@@ -137,7 +137,7 @@ public static class Solver
     }
 
     // ------------------------------------------------------------------
-    //  Per-lesson searches. Each lesson works with a small set of core moves.
+    //  Per-stage searches. Each stage works with a small set of core moves.
     // ------------------------------------------------------------------
 
     // A "macro move" is a group of core moves that must never be separated.
@@ -216,7 +216,7 @@ public static class Solver
     //  The whole solution
     // ------------------------------------------------------------------
 
-    static string Tok(int facelet) => "{" + "URFDLB"[Geo.FaceOf(facelet)] + "}";
+    static string Tok(int facelet) => "{" + Geo.FaceChars[Geo.FaceOf(facelet)] + "}";
 
     public static List<SolutionMove> Solve(Cube start)
     {
@@ -236,13 +236,13 @@ public static class Solver
 
         // ---- 2. Make the bottom corners one by one -------------------------
         var macros = new List<Macro>(UTurns);
-        var prefix = Moves.Parse("R U R' U'");
+        var trigger = Moves.Parse("R U R' U'");
         // 4 orientations times 1 to 5 repeats gives 20 macros, plus the 3 U turns.
         for (int t = 0; t < 4; t++)
             for (int k = 1; k <= 5; k++)
             {
-                var orig = Moves.Orient(prefix, t);
-                macros.Add(new Macro(Enumerable.Repeat(orig, k).SelectMany(x => x).ToArray(), false));
+                var oriented = Moves.Orient(trigger, t);
+                macros.Add(new Macro(Enumerable.Repeat(oriented, k).SelectMany(x => x).ToArray(), false));
             }
 
         // Grows with each placed piece so later searches can't disturb it.

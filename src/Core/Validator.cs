@@ -83,7 +83,7 @@ public static class Validator
         var cornersFound = new int[8];      // position -> piece
         var cornerSlot = new int[8];
         for (int i = 0; i < 8; i++) cornerSlot[i] = -1;
-        int o = 0;   // total twist; a multiple of 3 on a real cube
+        int twistSum = 0;   // total twist; a multiple of 3 on a real cube
         for (int p = 0; p < 8; p++)
         {
             var facelets = Geo.Corners[p];
@@ -113,7 +113,7 @@ public static class Validator
             }
             cornerSlot[piece] = p;
             cornersFound[p] = piece;
-            o += twist;
+            twistSum += twist;
         }
 
         // 5. Each edge is a valid pair of stickers
@@ -121,7 +121,7 @@ public static class Validator
         var edgesFound = new int[12];
         var edgeSlot = new int[12];
         for (int i = 0; i < 12; i++) edgeSlot[i] = -1;
-        int parityE = 0;
+        int flipParity = 0;
         for (int p = 0; p < 12; p++)
         {
             var facelets = Geo.Edges[p];
@@ -142,15 +142,15 @@ public static class Validator
             edgesFound[p] = piece;
             // An edge whose first sticker isn't its piece's first color is flipped. Only an even
             // number of flips is reachable.
-            if (cs[0] != edgeColors[piece][0]) parityE ^= 1;
+            if (cs[0] != edgeColors[piece][0]) flipParity ^= 1;
         }
 
-        // For example, one corner with twist 1 and the rest 0 gives o = 1, which is rejected.
-        if (o % 3 != 0)
+        // For example, one corner with twist 1 and the rest 0 gives twistSum = 1, which is rejected.
+        if (twistSum % 3 != 0)
             return "This cube can't be solved: one corner is twisted in place (all colors are present, but a corner is rotated). " +
                    "Usually this means a sticker was entered wrong - or the cube was reassembled with a twisted corner.";
 
-        if (parityE != 0)
+        if (flipParity != 0)
             return "This cube can't be solved: one edge is flipped in place. Usually this means two stickers of an edge were entered the wrong way round - " +
                    "or the cube was reassembled wrong.";
 
