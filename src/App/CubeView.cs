@@ -67,12 +67,12 @@ public sealed class CubeView
         // Move encodes face*3 + power. For example, 7 is face 2 with power 1, a half turn.
         int fi = move / 3, power = move % 3;
         (int x, int y, int z) fn = Geo.FaceNormal[fi];
-        var layerGroup = Build(colorOf, fn, out var fixedGroup);
+        var root = Build(colorOf, fn, out var layer);
         var rot = new AxisAngleRotation3D(new Vector3D(fn.x, fn.y, fn.z), 0);
         var rt = new RotateTransform3D(rot);
         // The out group holds the turning layer, so only those cubies follow the animated angle.
-        fixedGroup.Transform = rt;
-        _cubeVisual.Content = layerGroup;
+        layer.Transform = rt;
+        _cubeVisual.Content = root;
 
         // Power 0 turns -90°, 1 turns -180° over 1.5× the time, and 2 turns +90°.
         double target = power == 0 ? -90 : power == 1 ? -180 : 90;
@@ -95,16 +95,16 @@ public sealed class CubeView
         var body = new DiffuseMaterial(BodyBrush);
 
         // Stickers that share a position form one cubie.
-        foreach (var cursor in Enumerable.Range(0, 54).GroupBy(i => Geo.Pos[i]))
+        foreach (var cubie in Enumerable.Range(0, 54).GroupBy(i => Geo.Pos[i]))
         {
-            (int x, int y, int z) p = cursor.Key;
+            (int x, int y, int z) p = cubie.Key;
             var g = new Model3DGroup();
             var center = new Point3D(p.x, p.y, p.z);
-            var body3 = new MeshGeometry3D();
+            var bodyMesh = new MeshGeometry3D();
             foreach (var n in Geo.FaceNormal)
-                AddQuad(body3, center + 0.48 * V(n), V(n), 0.48);
-            g.Children.Add(new GeometryModel3D(body3, body));
-            foreach (var i in cursor)
+                AddQuad(bodyMesh, center + 0.48 * V(n), V(n), 0.48);
+            g.Children.Add(new GeometryModel3D(bodyMesh, body));
+            foreach (var i in cubie)
             {
                 var n = Geo.Nrm[i];
                 var qv = V(n);

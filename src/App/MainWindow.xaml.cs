@@ -72,9 +72,9 @@ public partial class MainWindow : Window
     const int MF_STRING = 0x0;
     const int MF_SEPARATOR = 0x800;
     const int IDM_ABOUT = 0x1000;
-    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    [DllImport("user32.dll")]
     static extern IntPtr GetSystemMenu(IntPtr hWnd, bool bRevert);
-    [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
     static extern bool AppendMenu(IntPtr hMenu, int uFlags, int uIDNewItem, string lpNewItem);
 
     public MainWindow()
@@ -94,12 +94,11 @@ public partial class MainWindow : Window
         SourceInitialized += (_, _) => AddAboutToSystemMenu();
     }
     void AddAboutToSystemMenu() {
-        var handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+        var handle = new WindowInteropHelper(this).Handle;
         var hSysMenu = GetSystemMenu(handle, false);
         AppendMenu(hSysMenu, MF_SEPARATOR, 0, null!);
         AppendMenu(hSysMenu, MF_STRING, IDM_ABOUT, "About Rubik's Cube Solver...");
-        var source = System.Windows.Interop.HwndSource.FromHwnd(handle);
-        source.AddHook(WndProc);
+        HwndSource.FromHwnd(handle).AddHook(WndProc);
     }
     void ShowAbout() {
         LanveVio.AboutBoxWpf.Show(this, "Rubik's Cube Solver", "Enter your cube's colors and get an animated step-by-step solution");
@@ -482,7 +481,7 @@ public partial class MainWindow : Window
     {
         // {U} through {B} become the current center color names, matching face indices in URFDLB
         // order.
-        for (int f = 0; f < 6; f++) s = s.Replace("{" + "URFDLB"[f] + "}", FaceColorName(f));
+        for (int f = 0; f < 6; f++) s = s.Replace("{" + Geo.FaceChars[f] + "}", FaceColorName(f));
         return s;
     }
 
@@ -605,9 +604,8 @@ public partial class MainWindow : Window
 
     void RefreshControls()
     {
-        bool ok = _solving;
-        FirstButton.IsEnabled = PrevButton.IsEnabled = ok && _pos > 0;
-        NextButton.IsEnabled = LastButton.IsEnabled = PlayButton.IsEnabled = ok && _pos < _solution.Count;
+        FirstButton.IsEnabled = PrevButton.IsEnabled = _solving && _pos > 0;
+        NextButton.IsEnabled = LastButton.IsEnabled = PlayButton.IsEnabled = _solving && _pos < _solution.Count;
         PlayButton.Content = _playing ? "⏸ Pause" : "▶ Play";
     }
 

@@ -97,19 +97,19 @@ internal static class AboutBoxWpf
     public static FrameworkElement CreateLogo(double size)
     {
         var c = new Canvas { Width = 32, Height = 32 };
-        var iron = Brushes.White;
+        var ink = Brushes.White;
         c.Children.Add(new Rectangle { Width = 32, Height = 32, RadiusX = 6, RadiusY = 6, Fill = new SolidColorBrush(Color.FromRgb(0x14, 0x19, 0x1C)) });
         // 6.9 + 18.2 / 2 = 16, so the outline is centred on the canvas.
-        var core = new Rectangle { Width = 18.2, Height = 18.2, RadiusX = 3.1, RadiusY = 3.1, Stroke = iron, StrokeThickness = 2.2 };
+        var core = new Rectangle { Width = 18.2, Height = 18.2, RadiusX = 3.1, RadiusY = 3.1, Stroke = ink, StrokeThickness = 2.2 };
         Canvas.SetLeft(core, 6.9); Canvas.SetTop(core, 6.9);
         c.Children.Add(core);
         // Puts tick marks at 12, 16 and 20 on all four sides, spanning 4..8 and 24..28.
         foreach (double q in new[] { 12.0, 16.0, 20.0 })
         {
-            c.Children.Add(new Line { X1 = q, Y1 = 4, X2 = q, Y2 = 8, Stroke = iron, StrokeThickness = 2.0 });
-            c.Children.Add(new Line { X1 = q, Y1 = 24, X2 = q, Y2 = 28, Stroke = iron, StrokeThickness = 2.0 });
-            c.Children.Add(new Line { X1 = 4, Y1 = q, X2 = 8, Y2 = q, Stroke = iron, StrokeThickness = 2.0 });
-            c.Children.Add(new Line { X1 = 24, Y1 = q, X2 = 28, Y2 = q, Stroke = iron, StrokeThickness = 2.0 });
+            c.Children.Add(new Line { X1 = q, Y1 = 4, X2 = q, Y2 = 8, Stroke = ink, StrokeThickness = 2.0 });
+            c.Children.Add(new Line { X1 = q, Y1 = 24, X2 = q, Y2 = 28, Stroke = ink, StrokeThickness = 2.0 });
+            c.Children.Add(new Line { X1 = 4, Y1 = q, X2 = 8, Y2 = q, Stroke = ink, StrokeThickness = 2.0 });
+            c.Children.Add(new Line { X1 = 24, Y1 = q, X2 = 28, Y2 = q, Stroke = ink, StrokeThickness = 2.0 });
         }
         // 12.5 + 7 / 2 = 16, so the dot is centred as well.
         var dot = new Rectangle { Width = 7, Height = 7, Fill = new SolidColorBrush(Color.FromRgb(0xE5, 0x8A, 0x52)) };
